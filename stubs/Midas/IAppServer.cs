@@ -1,0 +1,25 @@
+// Stand-in for the interop of Delphi's MIDAS type library, which no registry serves: it holds only
+// the IAppServer members that KNmIcnit implements, so the library builds and runs without it.
+
+namespace Midas
+{
+    /// <summary>
+    /// The MIDAS application server interface the desktop application calls on KNmIcnit.
+    /// </summary>
+    public interface IAppServer
+    {
+        object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData);
+
+        object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData);
+
+        object AS_DataRequest(string ProviderName, object Data);
+
+        object AS_GetProviderNames();
+
+        object AS_GetParams(string ProviderName, ref object OwnerData);
+
+        object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData);
+
+        void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData);
+    }
+}
