@@ -287,6 +287,7 @@ namespace KNmIcnitBD
             g_valueA = valueA;
             g_valueB = valueB;
             com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
