@@ -64,7 +64,7 @@ namespace AppServer
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
             Log("AS_DataRequest", ProviderName, Data);
-            return Text(Data);
+            return Data.Length + ":" + string.Join(",", Data);
         }
 
         public object AS_GetProviderNames()
