@@ -4,6 +4,10 @@ using System.Net.Sockets;
 using System.ServiceModel;
 using KNmIcnitBD;
 
+// Mono's configuration reading, which every ServiceHost and channel does, is not thread-safe,
+// so the test classes run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace KNmIcnitBD.Tests
 {
     /// <summary>
