@@ -27,6 +27,9 @@ namespace KNmIcnitBD.Tests
             object parameters = DBNull.Value;
             Assert.Equal(new byte[] { 1, 2, 3 }, Midas.AS_GetRecords("clientes", -1, out count, 0, null, ref parameters, ref owner));
             Assert.Equal("", parameters);
+            parameters = new object[] { "p" };
+            Midas.AS_GetRecords("clientes", -1, out count, 0, "", ref parameters, ref owner);
+            Assert.Equal("", parameters);
 
             COMException e = Assert.Throws<COMException>(() => Midas.AS_GetRecords("nadie", -1, out count, 0, null, ref parameters, ref owner));
             Assert.Equal("Proveedor desconocido: nadie", e.Message);
