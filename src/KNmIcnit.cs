@@ -75,11 +75,10 @@ namespace KNmIcnitBD
                 object lc_aux = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return lc_aux == null ? DBNull.Value : lc_aux;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object lc_aux = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return lc_aux == null ? DBNull.Value : lc_aux;
+                // No retry: the server may already have applied the delta.
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -280,12 +279,14 @@ namespace KNmIcnitBD
 
         /// <summary>
         /// Stores the connection arguments so a later reconnect can rebuild the channel the same
-        /// way. Each call replaces the channel without closing the one it had before.
+        /// way. Each call aborts the channel it had before and replaces it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
             ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
@@ -528,15 +529,10 @@ namespace KNmIcnitBD
                 pDataOUT = pDataOutNew;
                 return data;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object[] DataInNew = (System.Object[])pDataIN;
-                object[] pDataOutNew;
-
-                int data = com.EjecutarSQL(DataInNew, out pDataOutNew, out pStError);
-                pDataOUT = pDataOutNew;
-                return data;
+                // No retry: the server may already have executed the statement.
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
@@ -629,11 +625,21 @@ namespace KNmIcnitBD
             if (com != null)
             {
                 // A faulted channel cannot be closed cleanly, so it is aborted; any other state is
-                // closed normally.
+                // closed normally, and aborted if closing fails.
                 if (((IClientChannel)com).State == CommunicationState.Faulted)
                     ((IClientChannel)com).Abort();
                 else
-                    ((IClientChannel)com).Close();
+                {
+                    try
+                    {
+                        ((IClientChannel)com).Close();
+                    }
+                    catch (Exception)
+                    {
+                        ((IClientChannel)com).Abort();
+                        throw;
+                    }
+                }
             }
         }
 

@@ -49,17 +49,38 @@ namespace KNmIcnitBD.Tests
             midas.AS_ApplyUpdates("pedidos", new byte[] { 4, 5 }, 0, out count, ref owner);
 
             standIn.Restart();
+            object parameters = DBNull.Value;
+            Assert.Equal(new byte[] { 4, 5 }, midas.AS_GetRecords("pedidos", -1, out count, 0, null, ref parameters, ref owner));
             object dataOut;
             string error;
             Assert.Equal(0, App.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
             Assert.Equal("ana", ((object[])dataOut)[0]);
 
             standIn.Restart();
-            object parameters = DBNull.Value;
-            Assert.Equal(new byte[] { 4, 5 }, midas.AS_GetRecords("pedidos", -1, out count, 0, null, ref parameters, ref owner));
-
-            standIn.Restart();
             Assert.Throws<COMException>(() => midas.AS_Execute("pedidos", "delete", ref parameters, ref owner));
+        }
+
+        /// <summary>
+        /// On Mono a call on a session the server dropped times out. A timed out update or SQL
+        /// statement may have run on the server already, so it is not sent again.
+        /// </summary>
+        [Fact]
+        public void TimedOutUpdateOrSQL_IsNotSentAgain()
+        {
+            standIn.Login("ana");
+            standIn.Restart();
+            object dataOut;
+            string error;
+            COMException e = Assert.Throws<COMException>(() => App.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
+            Assert.EndsWith("por favor ingrese nuevamente", e.Message);
+
+            App.Set_Appserver(standIn.Server, StandIn.Service);
+            standIn.Login("ana");
+            standIn.Restart();
+            object owner = null;
+            int count;
+            e = Assert.Throws<COMException>(() => ((IAppServer)standIn.App).AS_ApplyUpdates("pedidos", new byte[] { 6 }, 0, out count, ref owner));
+            Assert.EndsWith("por favor ingrese nuevamente", e.Message);
         }
 
         [Fact]

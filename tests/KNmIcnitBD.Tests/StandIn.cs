@@ -16,8 +16,8 @@ namespace KNmIcnitBD.Tests
     /// </summary>
     public sealed class StandIn : IDisposable
     {
-        const string Service = "KNmIcnitWCF";
-        readonly string Server;
+        public const string Service = "KNmIcnitWCF";
+        public readonly string Server;
         ServiceHost Host;
         public readonly KNmIcnit App = new KNmIcnit();
 
