@@ -96,7 +96,7 @@ namespace KNmIcnitBD
 
             // The contract takes an object array, so a single value is wrapped in a one-element
             // array. For example, "" becomes { "" }.
-            if (Params is object[] && Params != (object)DBNull.Value)
+            if (Params is object[] && Params != DBNull.Value)
                 lt_Params = (object[])Params;
             else
             {
